@@ -1,0 +1,203 @@
+// The host's part of a game session: builds the scene, runs the frames, turns the player's typed
+// commands into keys, joystick drags and button taps, and prints what the screen shows.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+public class Game
+{
+	public readonly Scene Scene;
+	private readonly TextWriter output;
+	private readonly Dictionary<KeyValuePair<object, string>, string> seen = new Dictionary<KeyValuePair<object, string>, string>();
+	private bool printing;
+
+	// Loads the scene with saves in prefsFile, lets 1 s of game time pass and prints the start.
+	public Game(string prefsFile, int? seed, TextWriter output)
+	{
+		this.output = output;
+		Engine.Reset(prefsFile);
+		Engine.Out = output;
+		if(seed.HasValue)
+		{
+			UnityEngine.Random.seed = seed.Value;
+		}
+		Scene = new Scene();
+		Print();
+		printing = true;
+		Engine.Run(1);
+		Print();
+	}
+
+	public bool Over
+	{
+		get { return Engine.Quitting; }
+	}
+
+	public void Do(string line)
+	{
+		string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		if(words.Length == 0 || words[0].StartsWith("#"))
+		{
+			return;
+		}
+		switch(words[0])
+		{
+			case "wait":
+				Engine.Run(Number(words[1]));
+				break;
+			case "down":
+			case "up":
+				Engine.Key(Key(words[1]), words[0] == "down");
+				break;
+			case "press":
+				Engine.Key(Key(words[1]), true);
+				Engine.Frame();
+				Engine.Key(Key(words[1]), false);
+				break;
+			case "hold":
+				Engine.Key(Key(words[1]), true);
+				Engine.Run(Number(words[2]));
+				Engine.Key(Key(words[1]), false);
+				break;
+			case "stick":
+				Scene.Joysticks[words[1]].position = new Vector2(Number(words[2]), Number(words[3]));
+				break;
+			case "tap":
+				Tap(words[1]);
+				break;
+			case "look":
+				Look();
+				break;
+			default:
+				output.WriteLine("unknown command: " + line);
+				return;
+		}
+		Print();
+	}
+
+	private static float Number(string word)
+	{
+		return float.Parse(word, CultureInfo.InvariantCulture);
+	}
+
+	private static KeyCode Key(string word)
+	{
+		return (KeyCode)Enum.Parse(typeof(KeyCode), word, true);
+	}
+
+	private bool Shown(string name)
+	{
+		return Scene.Named[name].activeSelf;
+	}
+
+	// The game hides or covers these buttons otherwise, so a tap cannot reach them.
+	private void Tap(string message)
+	{
+		if((message == "Drink" && !Shown("drinkButton")) || (message == "MakeBond" && !Shown("bondButton"))
+			|| (message == "BreedPup1" && Shown("pup1LockedPanel")) || (message == "BreedPup2" && Shown("pup2LockedPanel")))
+		{
+			return;
+		}
+		Scene.SimManager.gameObject.SendMessage(message);
+		Scene.Player.SendMessage(message);
+	}
+
+	private void Look()
+	{
+		Transform player = Scene.Player.transform;
+		output.WriteLine(Place(player));
+		foreach(GameObject go in Engine.objects)
+		{
+			if(go.activeInHierarchy && Array.IndexOf(new string[] { "Enemy", "Snack", "Mate", "Puppy", "Fossil", "Egg" }, go.tag) >= 0)
+			{
+				Vector3 d = go.transform.position - player.position;
+				float bearing = (float)(Math.Atan2(d.x, d.z) * 180 / Math.PI) - player.eulerAngles.y;
+				bearing = ((bearing % 360) + 540) % 360 - 180;
+				output.WriteLine(Format("{0} at ({1:0.0}, {2:0.0}, {3:0.0}): {4:0.0} away, bearing {5:0}", go.name, go.transform.position.x, go.transform.position.y, go.transform.position.z, new Vector3(d.x, 0, d.z).magnitude, bearing));
+			}
+		}
+	}
+
+	private static string Format(string format, params object[] args)
+	{
+		return string.Format(CultureInfo.InvariantCulture, format, args);
+	}
+
+	private static string Place(Transform t)
+	{
+		return Format("player at ({0:0.0}, {1:0.0}, {2:0.0}) heading {3:0}", t.position.x, t.position.y, t.position.z, t.eulerAngles.y);
+	}
+
+	private static string Path(Transform t)
+	{
+		return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+	}
+
+	// One line for each change since the last print; the first print only takes note.
+	private void Print()
+	{
+		foreach(GameObject go in Engine.objects.ToArray())
+		{
+			bool gui = go.transform == Scene.Gui.transform || Path(go.transform).StartsWith("allGUIObjects/");
+			if(gui)
+			{
+				Note(go, "active", go.name + (go.activeSelf ? " shown" : " hidden"));
+			}
+			foreach(Component component in go.components)
+			{
+				if(component is UILabel)
+				{
+					Note(component, "text", go.name + ": " + ((UILabel)component).text);
+				}
+				else if(component is UISlider)
+				{
+					Note(component, "value", Format("{0}: {1:0.00}", go.name, ((UISlider)component).sliderValue));
+				}
+				else if(component is UISprite)
+				{
+					Note(component, "sprite", go.name + ": sprite " + ((UISprite)component).spriteName);
+					Note(component, "enabled", go.name + (((UISprite)component).enabled ? " shown" : " hidden"));
+				}
+				else if(component is Light)
+				{
+					Note(component, "on", go.name + (((Light)component).enabled ? " on" : " off"));
+				}
+				else if(component is ParticleSystem && go.activeInHierarchy)
+				{
+					bool playing = ((ParticleSystem)component).isPlaying;
+					if(playing || seen.ContainsKey(new KeyValuePair<object, string>(component, "playing")))
+					{
+						Note(component, "playing", Path(go.transform) + (playing ? " playing" : " stopped"));
+					}
+				}
+				else if(component is HUDText)
+				{
+					foreach(object value in ((HUDText)component).added)
+					{
+						output.WriteLine(go.name + " shows " + value);
+					}
+					((HUDText)component).added.Clear();
+				}
+			}
+		}
+		Vector3 icon = Scene.Named["map_PlayerIconTransform"].transform.localPosition;
+		Note(Scene.Named["map_PlayerIconTransform"], "at", Format("map_PlayerIconTransform at ({0:0.0}, {1:0.0})", icon.x, icon.y));
+		Note(Scene.Player, "at", Place(Scene.Player.transform));
+	}
+
+	private void Note(object item, string what, string line)
+	{
+		KeyValuePair<object, string> key = new KeyValuePair<object, string>(item, what);
+		string before;
+		if(!seen.TryGetValue(key, out before) || before != line)
+		{
+			seen[key] = line;
+			if(printing)
+			{
+				output.WriteLine(line);
+			}
+		}
+	}
+}
