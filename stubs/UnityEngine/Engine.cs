@@ -273,7 +273,7 @@ namespace UnityEngine
 
 		internal static void CancelInvokes(MonoBehaviour behaviour, string method)
 		{
-			invokes.RemoveAll(p => p.behaviour == behaviour && (method == null || p.method == method));
+			invokes.RemoveAll(p => ReferenceEquals(p.behaviour, behaviour) && (method == null || p.method == method));
 		}
 
 		// Due calls run in time order; they go on while the behaviour is disabled or inactive.
@@ -332,7 +332,7 @@ namespace UnityEngine
 		{
 			foreach(Routine routine in routines)
 			{
-				if(routine.behaviour == (Object)behaviour && (method == null || routine.method == method))
+				if(ReferenceEquals(routine.behaviour, behaviour) && (method == null || routine.method == method))
 				{
 					routine.stopped = true;
 				}
@@ -385,7 +385,7 @@ namespace UnityEngine
 				component.destroyed = true;
 				component.gameObject.components.Remove(component);
 				behaviours.Remove(component as MonoBehaviour);
-				if(go != null)
+				if((object)go != null)
 				{
 					component.gameObject.destroyed = true;
 					objects.Remove(component.gameObject);
