@@ -42,6 +42,11 @@ public class Game
 		{
 			return;
 		}
+		if(!Valid(words))
+		{
+			output.WriteLine("unknown command: " + line);
+			return;
+		}
 		switch(words[0])
 		{
 			case "wait":
@@ -70,11 +75,34 @@ public class Game
 			case "look":
 				Look();
 				break;
-			default:
-				output.WriteLine("unknown command: " + line);
-				return;
 		}
 		Print();
+	}
+
+	private bool Valid(string[] words)
+	{
+		float number;
+		KeyCode key;
+		bool keyed = words.Length > 1 && Enum.TryParse(words[1], true, out key) && Enum.IsDefined(typeof(KeyCode), key);
+		bool numbered = float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out number);
+		switch(words[0])
+		{
+			case "wait":
+				return words.Length == 2 && numbered;
+			case "down":
+			case "up":
+			case "press":
+				return words.Length == 2 && keyed;
+			case "hold":
+				return words.Length == 3 && keyed && numbered;
+			case "stick":
+				return words.Length == 4 && Scene.Joysticks.ContainsKey(words[1]) && numbered && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out number);
+			case "tap":
+				return words.Length == 2;
+			case "look":
+				return words.Length == 1;
+		}
+		return false;
 	}
 
 	private static float Number(string word)

@@ -477,7 +477,13 @@ namespace UnityEngine
 					{
 						go.transform.position += body.velocity * Time.deltaTime;
 					}
-					live.AddRange(go.components.FindAll(c => c is Collider && ((Collider)c).enabled).ConvertAll(c => (Collider)c));
+					foreach(Component component in go.components)
+					{
+						if(component is Collider && ((Collider)component).enabled)
+						{
+							live.Add((Collider)component);
+						}
+					}
 				}
 			}
 			int n = live.Count;
