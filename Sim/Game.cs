@@ -10,7 +10,7 @@ public class Game
 {
 	public readonly Scene Scene;
 	private readonly TextWriter output;
-	private readonly Dictionary<KeyValuePair<object, string>, string> seen = new Dictionary<KeyValuePair<object, string>, string>();
+	private readonly Dictionary<(object, string), string> seen = new Dictionary<(object, string), string>();
 	private bool printing;
 
 	// Loads the scene with saves in prefsFile, lets 1 s of game time pass and prints the start.
@@ -195,7 +195,7 @@ public class Game
 				else if(component is ParticleSystem && go.activeInHierarchy)
 				{
 					bool playing = ((ParticleSystem)component).isPlaying;
-					if(playing || seen.ContainsKey(new KeyValuePair<object, string>(component, "playing")))
+					if(playing || seen.ContainsKey((component, "playing")))
 					{
 						Note(component, "playing", Path(go.transform) + (playing ? " playing" : " stopped"));
 					}
@@ -217,11 +217,10 @@ public class Game
 
 	private void Note(object item, string what, string line)
 	{
-		KeyValuePair<object, string> key = new KeyValuePair<object, string>(item, what);
 		string before;
-		if(!seen.TryGetValue(key, out before) || before != line)
+		if(!seen.TryGetValue((item, what), out before) || before != line)
 		{
-			seen[key] = line;
+			seen[(item, what)] = line;
 			if(printing)
 			{
 				output.WriteLine(line);

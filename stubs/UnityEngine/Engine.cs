@@ -64,7 +64,7 @@ namespace UnityEngine
 			Input.held.Clear();
 			Input.pressed.Clear();
 			Quitting = false;
-			Loading = true;
+			Loading = false;
 			PlayerPrefs.Open(prefsFile);
 			AudioListener.volume = 1;
 		}
