@@ -215,18 +215,6 @@ public class JobTests
 	}
 
 	[Fact]
-	public void Job09_TheEnemyWallTurnsAnimalsRound()
-	{
-		Play play = new Play(2);
-		GameObject boar = play.Meet("Boar", 30);
-		play.Do("wait 1");
-		boar.transform.position = new Vector3(84, 0, 0);
-		float heading = boar.transform.eulerAngles.y;
-		play.Do("wait 1.2");
-		Assert.Equal(180, System.Math.Abs(Play.Turn(heading, boar.transform.eulerAngles.y)), 0);
-	}
-
-	[Fact]
 	public void Job10_KillingAnEnemyRewardsAndTheBodyGoesBack()
 	{
 		Play play = new Play(2);

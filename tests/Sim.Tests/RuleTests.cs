@@ -115,4 +115,16 @@ public class RuleTests
 		Assert.DoesNotContain("Rain playing", play.Do("wait 180"));
 		Assert.Contains("Rain playing", play.Do("hold W 2"));
 	}
+
+	[Fact]
+	public void TheEnemyWallTurnsAnimalsRound()
+	{
+		Play play = new Play(2);
+		GameObject boar = play.Meet("Boar", 30);
+		play.Do("wait 1");
+		boar.transform.position = new Vector3(84, 0, 0);
+		float heading = boar.transform.eulerAngles.y;
+		play.Do("wait 1.2");
+		Assert.Equal(180, System.Math.Abs(Play.Turn(heading, boar.transform.eulerAngles.y)), 0);
+	}
 }
