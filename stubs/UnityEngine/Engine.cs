@@ -36,6 +36,7 @@ namespace UnityEngine
 		private static readonly List<Object> doomed = new List<Object>();
 		private static Dictionary<long, Collider[]> overlaps = new Dictionary<long, Collider[]>();
 		private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
+		private static readonly object[] NoArguments = new object[0];
 		internal static int frame;
 
 		// While true, as when a scene is being built, no Awake, OnEnable or OnDisable runs.
@@ -143,10 +144,11 @@ namespace UnityEngine
 		{
 			foreach(MonoBehaviour behaviour in all)
 			{
-				if(behaviour.isActiveAndEnabled && Find(behaviour.GetType(), message) != null)
+				MethodInfo method = behaviour.isActiveAndEnabled ? Find(behaviour.GetType(), message) : null;
+				if(method != null)
 				{
 					EnsureStarted(behaviour);
-					Call(behaviour, message, null, false);
+					Invoke(method, behaviour, NoArguments);
 				}
 			}
 		}
@@ -196,7 +198,7 @@ namespace UnityEngine
 			}
 			if(method.GetParameters().Length == 0)
 			{
-				Invoke(method, behaviour, new object[0]);
+				Invoke(method, behaviour, NoArguments);
 			}
 			else if(hasValue)
 			{
