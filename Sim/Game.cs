@@ -117,14 +117,19 @@ public class Game
 
 	private bool Shown(string name)
 	{
-		return Scene.Named[name].activeSelf;
+		GameObject go;
+		return Scene.Named.TryGetValue(name, out go) && go.activeSelf;
 	}
 
 	// The game hides or covers these buttons otherwise, so a tap cannot reach them.
 	private void Tap(string message)
 	{
+		string pup = message.StartsWith("SetPup") && message.Length > 6 ? "pup" + message[6] : "";
+		int color;
 		if((message == "Drink" && !Shown("drinkButton")) || (message == "MakeBond" && !Shown("bondButton"))
-			|| (message == "BreedPup1" && Shown("pup1LockedPanel")) || (message == "BreedPup2" && Shown("pup2LockedPanel")))
+			|| (message == "BreedPup1" && Shown("pup1LockedPanel")) || (message == "BreedPup2" && Shown("pup2LockedPanel"))
+			|| Shown(pup + "LockedPanel") || Shown(pup + "AvailablePanel")
+			|| (message.StartsWith("SetColor") && int.TryParse(message.Substring(8), out color) && Shown("colorUnlockables[" + (color - 1) + "].lockPanel")))
 		{
 			return;
 		}
@@ -138,7 +143,7 @@ public class Game
 		output.WriteLine(Place(player));
 		foreach(GameObject go in Engine.objects)
 		{
-			if(go.activeInHierarchy && Array.IndexOf(new string[] { "Enemy", "Snack", "Mate", "Puppy", "Fossil", "Egg" }, go.tag) >= 0)
+			if(go.activeInHierarchy && (Array.IndexOf(new string[] { "Enemy", "Snack", "Mate", "Puppy", "Fossil", "Egg" }, go.tag) >= 0 || go.name.StartsWith("Treat")))
 			{
 				Vector3 d = go.transform.position - player.position;
 				float bearing = (float)(Math.Atan2(d.x, d.z) * 180 / Math.PI) - player.eulerAngles.y;
@@ -155,7 +160,7 @@ public class Game
 
 	private static string Place(Transform t)
 	{
-		return Format("player at ({0:0.0}, {1:0.0}, {2:0.0}) heading {3:0}", t.position.x, t.position.y, t.position.z, t.eulerAngles.y);
+		return Format("player at ({0:0.0}, {1:0.0}, {2:0.0}) heading {3:0}", t.position.x, t.position.y, t.position.z, Math.Round(t.eulerAngles.y) % 360);
 	}
 
 	private static string Path(Transform t)
@@ -163,7 +168,8 @@ public class Game
 		return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 	}
 
-	// One line for each change since the last print; the first print only takes note.
+	// One line for each change since the last print; the first print only takes note, but for the
+	// lights, so that the start says whether it is day or night.
 	private void Print()
 	{
 		foreach(GameObject go in Engine.objects.ToArray())
@@ -187,8 +193,17 @@ public class Game
 				{
 					Note(component, "sprite", go.name + ": sprite " + ((UISprite)component).spriteName);
 					Note(component, "enabled", go.name + (((UISprite)component).enabled ? " shown" : " hidden"));
+					Note(component, "fill", Format("{0}: fill {1:0.00}", go.name, ((UISprite)component).fillAmount));
 				}
-				else if(component is Light)
+				else if(component is TweenAlpha)
+				{
+					Note(component, "alpha", Format("{0}: alpha {1:0.00}", go.name, ((TweenAlpha)component).alpha));
+				}
+				else if(component is Renderer && ((Renderer)component).material.mainTexture != null)
+				{
+					Note(component, "texture", go.name + " texture " + ((Renderer)component).material.mainTexture.name);
+				}
+				else if(component is Light && printing)
 				{
 					Note(component, "on", go.name + (((Light)component).enabled ? " on" : " off"));
 				}
@@ -213,6 +228,7 @@ public class Game
 		Vector3 icon = Scene.Named["map_PlayerIconTransform"].transform.localPosition;
 		Note(Scene.Named["map_PlayerIconTransform"], "at", Format("map_PlayerIconTransform at ({0:0.0}, {1:0.0})", icon.x, icon.y));
 		Note(Scene.Player, "at", Place(Scene.Player.transform));
+		Note(Scene.Player, "scale", Format("player scale {0:0.00}", Scene.Player.transform.localScale.x));
 	}
 
 	private void Note(object item, string what, string line)

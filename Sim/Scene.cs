@@ -12,7 +12,7 @@ public class Scene
 	// Every object built by name, GUI objects by their SimManager field's name.
 	public readonly Dictionary<string, GameObject> Named = new Dictionary<string, GameObject>();
 	public readonly Dictionary<string, UIJoystick> Joysticks = new Dictionary<string, UIJoystick>();
-	public readonly GameObject Player, Mate, Gui;
+	public readonly GameObject Player, Gui;
 	public readonly PlayerController PlayerController;
 	public readonly SimManager SimManager;
 
@@ -83,8 +83,8 @@ public class Scene
 		Set(PlayerController, "idleClipNames", new string[] { "idle", "idle2" });
 		Set(PlayerController, "runClipSpeed", 1f);
 
-		Mate = Family("Mate", null, "Mate");
-		Sphere(Mate, 4, true);
+		GameObject mate = Family("Mate", null, "Mate");
+		Sphere(mate, 4, true);
 		GameObject breedParticles = Make("BreedParticles", prefabs, 0, 0);
 		breedParticles.AddComponent<ParticleSystem>().loop = false;
 		GameObject[] treats = new GameObject[3];
@@ -104,13 +104,15 @@ public class Scene
 		Set(SimManager, "rainAudio", rainAudio.GetComponent<AudioSource>());
 		Set(SimManager, "godRays", godRays.GetComponent<ParticleSystem>());
 		Set(SimManager, "curPlayer", PlayerController);
-		Set(SimManager, "playerMat", new Material());
+		Material playerMat = new Material();
+		Player.AddComponent<Renderer>().material = playerMat;
+		Set(SimManager, "playerMat", playerMat);
 		Set(SimManager, "dinoPoolHolder", pool.transform);
 		Set(SimManager, "enemySpawnPointHolder", spawnPoints);
 		Set(SimManager, "enemySpawnPoints", new ProximityEnemySpawner[] { spawnPoint.AddComponent<ProximityEnemySpawner>() });
 		Set(SimManager, "fossilPrefabs", chests);
 		Set(SimManager, "fossilSpawnPoints", chestPoints);
-		Set(SimManager, "mateAnimal", Mate);
+		Set(SimManager, "mateAnimal", mate);
 		Set(SimManager, "breedParticles", breedParticles);
 		Set(SimManager, "pup1Prefab", Family("Cub1", prefabs, "Puppy"));
 		Set(SimManager, "pup2Prefab", Family("Cub2", prefabs, "Puppy"));

@@ -57,17 +57,9 @@ public class EnemyAggressiveScript: MonoBehaviour {
 	[SerializeField] private ParticleSystem myStunnedParticleEffect;
 	private bool stunned;
 
-	/// <summary>
-	/// Captures the inspector values as the unscaled base stats that UpdateStatsForLevel multiplies
-	/// from.
-	/// </summary>
 	void Start(){
 		myTransform = transform;
 		myRigidbody = rigidbody;
-		curHealth = maxHealth;
-		initHealth = maxHealth;
-		initAttack = attackDamage;
-		initExperience = myExperience;
 	}
  
 	/// <summary>
@@ -98,8 +90,8 @@ public class EnemyAggressiveScript: MonoBehaviour {
 	}
 
 	public void UpdateStatsForLevel(int playerLevel){
-		// UpdateStatsForLevel may run before Start; a zero base means the base stats have not been
-		// captured yet, so they are taken now.
+		// A zero base means the base stats have not been captured yet, so they are taken now, before
+		// any scaling.
 		if(initHealth == 0){
 			initHealth = maxHealth;
 			initAttack = attackDamage;

@@ -526,6 +526,7 @@ public class SimManager : MonoBehaviour {
 		RenderSettings.fogColor = daytime_fogColor;
 		Camera.main.backgroundColor = daytime_BackgroundColor;
 		gameDirLight.color = daytime_AmbientLightColor;
+		gameDirLight.enabled = true;
 		gamePointLight.enabled = false;
 		gamePointLight.intensity = 0;
 		
@@ -930,9 +931,11 @@ public class SimManager : MonoBehaviour {
 		
 		healthSlider.sliderValue	= healthAmount;
 		hungerSlider.sliderValue 	= hungerAmount;
+		loseHunger = false;
 		CancelInvoke("StartLosingHunger");
 		Invoke ("StartLosingHunger", loseDelay);
 		thirstSlider.sliderValue	= thirstAmount;
+		loseThirst = false;
 		CancelInvoke("StartLosingThirst");
 		Invoke ("StartLosingThirst", loseDelay);
 		energySlider.sliderValue 	= energyAmount;

@@ -397,7 +397,7 @@ namespace UnityEngine
 		}
 
 		// Copies a GameObject tree into a new root named with "(Clone)"; Awake and OnEnable run at once.
-		internal static GameObject Clone(GameObject original, Vector3? position)
+		internal static GameObject Clone(GameObject original, Vector3 position)
 		{
 			bool loading = Loading;
 			Loading = true;
@@ -411,11 +411,8 @@ namespace UnityEngine
 				}
 			}
 			copy.name = original.name + "(Clone)";
-			if(position.HasValue)
-			{
-				copy.transform.position = position.Value;
-				copy.transform.eulerAngles = Vector3.zero;
-			}
+			copy.transform.position = position;
+			copy.transform.eulerAngles = Vector3.zero;
 			Loading = loading;
 			Refresh(copy);
 			return copy;

@@ -9,11 +9,9 @@ namespace UnityEngine
 		public float speed = 1;
 		public float time;
 		internal bool playing;
-		internal readonly List<Transform> mixingTransforms = new List<Transform>();
 
 		public void AddMixingTransform(Transform mix)
 		{
-			mixingTransforms.Add(mix);
 		}
 	}
 

@@ -40,11 +40,6 @@ namespace UnityEngine
 			return !(a == b);
 		}
 
-		public static Object Instantiate(Object original)
-		{
-			return Engine.Clone((GameObject)original, null);
-		}
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			return Engine.Clone((GameObject)original, position);
@@ -163,7 +158,6 @@ namespace UnityEngine
 		public string tag
 		{
 			get { return gameObject.tag; }
-			set { gameObject.tag = value; }
 		}
 
 		public override string name

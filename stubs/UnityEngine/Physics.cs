@@ -80,12 +80,11 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
 
 		internal override void Bounds(out Vector3 worldCenter, out Vector3 extents)
 		{
-			worldCenter = transform.TransformPoint(center);
+			worldCenter = transform.position;
 			Vector3 s = transform.WorldScale;
 			float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
 			extents = new Vector3(r, r, r);
@@ -94,7 +93,6 @@ namespace UnityEngine
 		internal override void CopyTo(Component copy, Dictionary<Object, Object> map)
 		{
 			base.CopyTo(copy, map);
-			((SphereCollider)copy).center = center;
 			((SphereCollider)copy).radius = radius;
 		}
 	}

@@ -7,8 +7,7 @@ namespace UnityEngine
 {
 	public enum Space
 	{
-		World,
-		Self
+		World
 	}
 
 	public class Transform : Component

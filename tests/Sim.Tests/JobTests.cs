@@ -1,4 +1,5 @@
-// One test for each job in shared/JOBS.md, played through the Sim program's scene and commands.
+// One test for each job the player does, from the start to the family and the saves, played
+// through the Sim program's scene and commands.
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -115,9 +116,9 @@ public class JobTests
 
 		Play far = new Play(2);
 		GameObject boar = far.Meet("Boar", 15);
-		far.Do("press K", "wait 0.1");
+		string farRoar = far.Do("press K", "wait 0.1");
 		Assert.True(boar.GetComponent<EnemyAggressiveScript>().enabled);
-		Assert.DoesNotContain("StunnedParticles playing", far.Do());
+		Assert.DoesNotContain("StunnedParticles playing", farRoar);
 	}
 
 	[Fact]
@@ -284,10 +285,14 @@ public class JobTests
 		Assert.Contains("info_controlsPanel shown", info);
 		Assert.Contains("info_DinoNameLabel: PIG", info);
 		Assert.Contains("info_DinoNameLabel: BOAR", play.Do("tap NextDinosaurInfo"));
+		string survival = play.Do("tap ShowSurvivalPanel");
+		Assert.Contains("info_survivalPanel shown", survival);
+		Assert.Contains("info_dinoInfoPanel hidden", survival);
 		string colors = play.Do("tap ShowColorsPanel", "tap SetColor3");
 		Assert.Contains("colorUnlockables[2].lockPanel hidden", colors);
 		Assert.Contains("colorUnlockables[3].itemLabel: LVL 4", colors);
-		Assert.Equal("Color3", ((Material)typeof(SimManager).GetField("playerMat", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(play.Game.Scene.SimManager)).mainTexture.name);
+		Assert.Contains("Player texture Color3", colors);
+		Assert.DoesNotContain("Player texture", play.Do("tap SetColor5", "tap SetPup1Sit"));
 		string settings = play.Do("tap ShowSettingsPanel", "tap VolumeDown", "tap VolumeDown");
 		Assert.Contains("altAnimalColorsPanel hidden", settings);
 		Assert.Contains("volumeSprites[8]: sprite Slot 2", settings);

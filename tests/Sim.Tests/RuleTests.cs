@@ -28,6 +28,15 @@ public class RuleTests
 	}
 
 	[Fact]
+	public void ASecondHitOnAFreshAnimalCounts()
+	{
+		Play play = new Play(25);
+		play.Meet("Boar", 4);
+		Assert.Contains("targetHealthSlider: 0.90", play.Do("press J", "wait 0.6"));
+		Assert.Contains("targetHealthSlider: 0.80", play.Do("press J", "wait 0.6"));
+	}
+
+	[Fact]
 	public void VolumeStaysBetweenZeroAndTen()
 	{
 		Play play = new Play(5);
@@ -98,6 +107,25 @@ public class RuleTests
 		Assert.DoesNotContain("Player shows -10", hits);
 		Assert.Contains("player at (-60.0, 0.0, 0.0) heading 180", play.Do("wait 5"));
 		Assert.Equal(1, play.Slider("healthSlider"));
+	}
+
+	[Fact]
+	public void BarsHoldStillForTheFirstSecondsAfterRespawning()
+	{
+		Play play = new Play(5);
+		play.Do("wait 15");
+		play.Game.Scene.PlayerController.HurtPlayer(150);
+		play.Do("wait 5", "wait 8");
+		Assert.Equal(0.5f, play.Slider("hungerSlider"));
+		Assert.Equal(0.5f, play.Slider("thirstSlider"));
+	}
+
+	[Fact]
+	public void TheSunIsOnAfterSleepingIntoDay()
+	{
+		Play play = new Play(1);
+		Assert.Contains("Sun off", play.Do("wait 195"));
+		Assert.Contains("Sun on", play.Do("tap PackSleep", "wait 5"));
 	}
 
 	[Fact]
