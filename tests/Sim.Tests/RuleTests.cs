@@ -115,7 +115,7 @@ public class RuleTests
 		Play play = new Play(5);
 		play.Do("wait 15");
 		play.Game.Scene.PlayerController.HurtPlayer(150);
-		play.Do("wait 5", "wait 8");
+		play.Do("wait 13");
 		Assert.Equal(0.5f, play.Slider("hungerSlider"));
 		Assert.Equal(0.5f, play.Slider("thirstSlider"));
 	}
