@@ -371,6 +371,8 @@ public class EnemyAggressiveScript: MonoBehaviour {
 		GetComponent<SmoothLookAt>().enabled = false;
 		CancelInvoke ("UpdateReactions");		
 		CancelInvoke ("UnstunEnemy");
+		CancelInvoke ("AttackHitCheck");
+		CancelInvoke ("ReturnToIdle");
 		dead = true;
 		canDoAction = false;
 		stunned = false;

@@ -532,6 +532,8 @@ public class PlayerController : MonoBehaviour
 			isAlive = false;
 			collider.enabled = false;
 			mouthCollider.enabled = false;
+			swipeCollider.enabled = false;
+			roarCollider.enabled = false;
 			animationBody.CrossFade(deathClipName, 0.2f);
 			audio.volume = 1.0f;
 			audio.PlayOneShot(deathSoundClip);
@@ -543,7 +545,10 @@ public class PlayerController : MonoBehaviour
 	{
 		isAlive = true;
 		canAct = true;
+		canMove = true;
+		canRoar = true;
 		isRunning = false;
+		forceMultiplier = 1.5f;
 		isWalking = false;
 		collider.enabled = true;
 		PlayIdle();

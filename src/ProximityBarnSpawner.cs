@@ -21,6 +21,7 @@ public class ProximityBarnSpawner : MonoBehaviour
 		if(isActive == false && SimManager.instance.isDaytime)
 		{
 			isActive = true;
+			CancelInvoke("DeactivateSpawner");
 			
 			myDinos = SimManager.instance.GetBarnAnimals();
 			

@@ -462,12 +462,12 @@ public class SimManager : MonoBehaviour {
 			if (!isInDen) {
 				rainParticles.Play();
 				rainAudio.Play();
-				StartCoroutine(SoftStartAudio(rainAudio));
+				StartCoroutine("SoftStartAudio", rainAudio);
 			}
 		} else {
 			isRaining = false;
 			rainParticles.Stop();
-			StartCoroutine(SoftStopAudio(rainAudio));
+			StartCoroutine("SoftStopAudio", rainAudio);
 		}
 	}
 	
@@ -1742,6 +1742,11 @@ public class SimManager : MonoBehaviour {
 		mateIsBonded	= false;
 		mateIsFollowing	= false;
 		denIsDiscovered	= false;
+		chestsFound		= new bool[8];
+		for (int i = 0; i < treatCounts.Length; i++) {
+			treatCounts[i] = 0;
+			treatCountLabels[i].text = treatCounts[i] + "x";
+		}
 		
 		SetColor1();
 		
@@ -2107,7 +2112,7 @@ public class SimManager : MonoBehaviour {
 			rainParticles.Stop();
 			
 			StopCoroutine("SoftStartAudio");
-			StartCoroutine(SoftStopAudio(rainAudio));
+			StartCoroutine("SoftStopAudio", rainAudio);
 			
 		}
 		
@@ -2136,7 +2141,8 @@ public class SimManager : MonoBehaviour {
 			rainParticles.Play();
 			
 			StopCoroutine("SoftStopAudio");
-			StartCoroutine(SoftStartAudio(rainAudio));
+			rainAudio.Play();
+			StartCoroutine("SoftStartAudio", rainAudio);
 			
 		}
 		

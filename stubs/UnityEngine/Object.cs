@@ -259,10 +259,10 @@ namespace UnityEngine
 			Engine.CancelInvokes(this, methodName);
 		}
 
-		public void StartCoroutine(string methodName)
+		public void StartCoroutine(string methodName, object value = null)
 		{
 			MethodInfo method = Engine.Find(GetType(), methodName);
-			Engine.StartRoutine(this, methodName, (IEnumerator)Engine.Invoke(method, this, new object[0]));
+			Engine.StartRoutine(this, methodName, (IEnumerator)Engine.Invoke(method, this, value == null ? new object[0] : new object[] { value }));
 		}
 
 		public void StartCoroutine(IEnumerator routine)

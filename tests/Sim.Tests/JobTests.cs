@@ -234,6 +234,24 @@ public class JobTests
 		Assert.True(boar.activeInHierarchy);
 		play.Do("wait 3");
 		Assert.Equal(play["DinoPool"].transform, boar.transform.parent);
+
+		// Killed with its blow on the way, or while it waits to give up on a far player.
+		Play swing = new Play(2);
+		EnemyAggressiveScript swinging = swing.Meet("Boar", 4).GetComponent<EnemyAggressiveScript>();
+		for(int i = 0; i < 100 && swinging.curFightState != EnemyAggressiveScript.FightState.punching; i++)
+		{
+			swing.Do("wait 0.02");
+		}
+		swinging.Bitten(100);
+		Assert.DoesNotContain("Player shows", swing.Do("wait 1"));
+		Play far = new Play(2);
+		GameObject giver = far.Meet("Boar", 4);
+		far.Do("wait 0.6");
+		far.Stand(giver.transform.position.x - 20, giver.transform.position.z, 90);
+		far.Do("wait 0.6");
+		giver.GetComponent<EnemyAggressiveScript>().Bitten(100);
+		far.Do("wait 25");
+		Assert.Equal(far["DinoPool"].transform, giver.transform.parent);
 	}
 
 	[Fact]
@@ -316,18 +334,31 @@ public class JobTests
 	[Fact]
 	public void Job15_ResetWipesProgressAndRespawns()
 	{
-		Play play = new Play(5, "curLevel=5 curExperience=300 HasMate=1 DenFound=1");
+		Play play = new Play(5, "curLevel=5 curExperience=300 HasMate=1 DenFound=1 Fossil0=1 TreatCount0=2");
 		play.Do("tap BreedPup1");
 		Assert.Contains("resetPromptPanel shown", play.Do("tap PromptForReset"));
 		Assert.Contains("resetPromptPanel hidden", play.Do("tap CancelReset"));
 		string reset = play.Do("tap PromptForReset", "tap ResetData", "wait 5");
-		foreach(string line in new[] { "experienceLabel: 0/1,000", "stats_levelLabel: 1", "pup1LockedPanel shown", "mateLockedPanel shown", "player at (0.0, 0.0, 0.0)" })
+		foreach(string line in new[] { "experienceLabel: 0/1,000", "stats_levelLabel: 1", "pup1LockedPanel shown", "mateLockedPanel shown", "player at (0.0, 0.0, 0.0)", "treatCountLabels[0]: 0x" })
 		{
 			Assert.Contains(line, reset);
 		}
 		Assert.Equal("", play.Saves.Trim());
 		Assert.Null(play.Animal("Cub1"));
 		Assert.Equal(70, play["Mate"].transform.position.x, 0);
+		Assert.Contains("treasureChestSprites[0] hidden", play.Do("tap ShowStatsPanel"));
+
+		// A reset mid-pounce, running again, or just after a roar: the player gets up able to walk
+		// and roar, with its attack triggers shut.
+		Play pounce = new Play(5);
+		pounce.Do("down W", "press L", "wait 0.5", "press J", "press L", "tap PromptForReset", "tap ResetData", "up W", "wait 0.7");
+		Assert.False(pounce["Swipe"].collider.enabled);
+		pounce.Do("wait 4.5", "hold W 1");
+		Assert.InRange(pounce.Player.position.z, 6.4f, 6.7f);
+		Play roar = new Play(5);
+		roar.Do("press K", "tap PromptForReset", "tap ResetData", "wait 5");
+		Assert.False(roar["Roar"].collider.enabled);
+		Assert.Contains("roarCooldownSprite: fill", roar.Do("press K", "wait 0.1"));
 	}
 
 	[Fact]
@@ -345,6 +376,23 @@ public class JobTests
 		Assert.DoesNotContain("Rain playing", rain.Do());
 		Assert.Contains("Rain playing", rain.Do("hold W 2"));
 		Assert.Contains("Rain stopped", rain.Do("hold S 2"));
+		// Out once the sound has faded and stopped, in before the fade-in ends, then out, in, and out
+		// before the fade-out ends.
+		AudioSource sound = rain["RainAudio"].GetComponent<AudioSource>();
+		rain.Do("wait 2");
+		rain.Stand(-60, 20, 0);
+		rain.Do("wait 0.1");
+		Assert.True(sound.isPlaying);
+		rain.Stand(-60, 0, 0);
+		rain.Do("wait 3");
+		Assert.True(sound.volume <= 0.01f);
+		rain.Stand(-60, 20, 0);
+		rain.Do("wait 3");
+		rain.Stand(-60, 0, 0);
+		rain.Do("wait 0.1");
+		rain.Stand(-60, 20, 0);
+		rain.Do("wait 3");
+		Assert.True(sound.volume >= 0.99f);
 	}
 
 	[Fact]

@@ -25,6 +25,25 @@ public class RuleTests
 		Assert.Contains("damageTexts[0] shows 14", fight);
 		Assert.Contains("targetHealthSlider: 0.30", fight);
 		Assert.Contains("experienceGainLabel: +225 EXP", play.Do("press H", "wait 0.6"));
+
+		// A boar that has fought, gone back to the pool and is drawn again hits as hard as before.
+		Play again = new Play(2, "curLevel=11");
+		string hits = "";
+		for(int i = 0; i < 6; i++)
+		{
+			again.Stand(30, 0, 90);
+			again.Do("wait 0.1");
+			GameObject boar = again.Animal("Boar");
+			if(boar != null)
+			{
+				again.Stand(boar.transform.position.x - 4, boar.transform.position.z, 90);
+				hits += again.Do("wait 1.5");
+			}
+			again.Stand(0, 0, 0);
+			again.Do("wait 6");
+		}
+		Assert.Contains("Player shows -10", hits);
+		Assert.DoesNotContain("Player shows -20", hits);
 	}
 
 	[Fact]
