@@ -88,14 +88,17 @@ public class Play
 	}
 
 	// Walks towards the enemy spawn point until the pool has sent animals out, then stands the
-	// player the given distance in front of the first of that kind, facing it.
+	// player the given distance in front of the first of that kind, facing it; null when the pool
+	// sent none of that kind.
 	public GameObject Meet(string name, float distance)
 	{
 		Stand(30, 0, 90);
 		Do("wait 0.1");
 		GameObject animal = Animal(name);
-		Vector3 at = animal.transform.position;
-		Stand(at.x - distance, at.z, 90);
+		if(animal != null)
+		{
+			Stand(animal.transform.position.x - distance, animal.transform.position.z, 90);
+		}
 		return animal;
 	}
 }

@@ -31,12 +31,8 @@ public class RuleTests
 		string hits = "";
 		for(int i = 0; i < 6; i++)
 		{
-			again.Stand(30, 0, 90);
-			again.Do("wait 0.1");
-			GameObject boar = again.Animal("Boar");
-			if(boar != null)
+			if(again.Meet("Boar", 4) != null)
 			{
-				again.Stand(boar.transform.position.x - 4, boar.transform.position.z, 90);
 				hits += again.Do("wait 1.5");
 			}
 			again.Stand(0, 0, 0);
