@@ -43,12 +43,10 @@ public class SkillButton : MonoBehaviour {
 				// Example: a 2 s cooldown with 0.5 s left gives 1 - 0.5/2 = 0.75.
 				float fillAmount = 1 - coolTime/coolTimeMax;
 				filledSprite.fillAmount = fillAmount;
-				;
 			} else {
 				
 				isCooling = false;
 				filledSprite.fillAmount = 0;
-				;
 			}
 		}
 	}
