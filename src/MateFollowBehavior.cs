@@ -53,7 +53,7 @@ public class MateFollowBehavior : MonoBehaviour {
 		// SimManager must already have a current player whenever this is enabled.
 		playerTransform = SimManager.instance.curPlayer.transform;
 		GetComponent<SmoothLookAt>().target = playerTransform;
-		((SmoothLookAt)GetComponent<SmoothLookAt>()).enabled = true;
+		GetComponent<SmoothLookAt>().enabled = true;
 		rigidbody.isKinematic = false;
 		myTransform = transform;
 		denCenter = SimManager.instance.GetDenCenter();
@@ -80,7 +80,7 @@ public class MateFollowBehavior : MonoBehaviour {
 		CancelInvoke();
 		canDoAction = true;
 		GetComponent<SmoothLookAt>().target = playerTransform;
-		((SmoothLookAt)GetComponent<SmoothLookAt>()).enabled = true;
+		GetComponent<SmoothLookAt>().enabled = true;
 		InvokeRepeating("UpdateReactions", 0.5f, 0.5f);
 	}
 
@@ -88,7 +88,7 @@ public class MateFollowBehavior : MonoBehaviour {
 	{
 		canDoAction = false;
 		GetComponent<SmoothLookAt>().target = playerTransform;
-		((SmoothLookAt)GetComponent<SmoothLookAt>()).enabled = false;
+		GetComponent<SmoothLookAt>().enabled = false;
 		CancelInvoke();
 	}
 
@@ -125,7 +125,7 @@ public class MateFollowBehavior : MonoBehaviour {
 	{
 		lockedOn = false;
 		CancelInvoke();
-		((SmoothLookAt)GetComponent<SmoothLookAt>()).enabled = false;
+		GetComponent<SmoothLookAt>().enabled = false;
 		myTransform.LookAt(denCenter);
 		enemyMovementState = Directions.forward;
 		Invoke("DisableScript", 2f);
