@@ -219,7 +219,7 @@ public class SimManager : MonoBehaviour {
 	private float thirstAmount 			= 0.5f;
 	private float energyAmount 			= 1.0f;
 	
-	//Uniraté
+	//UniRate
 	[SerializeField] private UniRate myUnirateHandler;
 	
 	//Sunlighting
@@ -689,7 +689,7 @@ public class SimManager : MonoBehaviour {
 		
 		int index = go.GetComponent<EnemyBehaviorController>().enemyIndex;
 		
-		//stop any laytweens going on
+		//stop any LeanTweens going on
 		LeanTween.cancel(go);
 		
 		go.collider.enabled = true;
@@ -758,7 +758,7 @@ public class SimManager : MonoBehaviour {
 			
 			int index = dino.GetComponent<EnemyBehaviorController>().enemyIndex;
 			
-			//stop any laytweens going on
+			//stop any LeanTweens going on
 			LeanTween.cancel(dino);
 			
 			dino.collider.enabled = true;
