@@ -211,8 +211,7 @@ public class MateBehaviorController : MonoBehaviour {
 	public Vector3 LerpByDistance(Vector3 A, Vector3 B, float x)
 	{
 		// If A and B coincide, Normalize gives zero and the result is A itself.
-		Vector3 P = x * Vector3.Normalize(B - A) + A;
-		return P ;
+		return x * Vector3.Normalize(B - A) + A;
 	}
 	Vector3 Lerp(Vector3 start, Vector3 end, float percent)
 	{

@@ -554,7 +554,7 @@ public class SimManager : MonoBehaviour {
 		for (int i = 0; i < fossilPrefabs.Length; i++) {
 			
 			if (!PlayerPrefs.HasKey("Fossil" + i.ToString())) {
-				GameObject newFossil = (GameObject) Instantiate (fossilPrefabs[i], fossilSpawnPoints[i].position, Quaternion.identity);
+				Instantiate (fossilPrefabs[i], fossilSpawnPoints[i].position, Quaternion.identity);
 			} else {
 				
 				//sprite on in treasure chest panel
@@ -966,8 +966,7 @@ public class SimManager : MonoBehaviour {
 		curLevel++;
 		// The excess carries over to the next level: with 1550 against 1400 needed, the new level
 		// starts at 150.
-		int roll = curExperience - experienceToNextLevel;
-		curExperience = roll;
+		curExperience -= experienceToNextLevel;
 		
 		AudioSource.PlayClipAtPoint(levelUPSound, Vector3.zero);
 		
@@ -1434,9 +1433,7 @@ public class SimManager : MonoBehaviour {
 		  fractionAmount = fraction.ToString();
 		}
 		
-		string timeString = timeMinutes + ":" + timeSeconds + ":" + fractionAmount;
-		
-		return timeString;
+		return timeMinutes + ":" + timeSeconds + ":" + fractionAmount;
 	}
 	
 	
@@ -1824,7 +1821,7 @@ public class SimManager : MonoBehaviour {
 			// SetBornVariables.
 			pup1Animal = (GameObject) Instantiate (pup1Prefab, mateAnimal.transform.position, Quaternion.identity);
 			pup1Animal.GetComponent<MateFollowBehavior>().SetBornVariables(denCenterTransform.position);
-			GameObject newParticles = (GameObject) Instantiate (breedParticles, mateAnimal.transform.position, Quaternion.identity);
+			Instantiate (breedParticles, mateAnimal.transform.position, Quaternion.identity);
 			AudioSource.PlayClipAtPoint(breedSound, Vector3.zero);
 			hasPup1 = true;
 			Invoke ("Pup1StartLosingHappiness", loseDelay);
@@ -1839,7 +1836,7 @@ public class SimManager : MonoBehaviour {
 			
 			pup2Animal = (GameObject) Instantiate (pup2Prefab, mateAnimal.transform.position, Quaternion.identity);
 			pup2Animal.GetComponent<MateFollowBehavior>().SetBornVariables(denCenterTransform.position);
-			GameObject newParticles = (GameObject) Instantiate (breedParticles, mateAnimal.transform.position, Quaternion.identity);
+			Instantiate (breedParticles, mateAnimal.transform.position, Quaternion.identity);
 			AudioSource.PlayClipAtPoint(breedSound, Vector3.zero);
 			hasPup2 = true;
 			Invoke ("Pup2StartLosingHappiness", loseDelay);

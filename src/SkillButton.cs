@@ -41,8 +41,7 @@ public class SkillButton : MonoBehaviour {
 				
 				coolTime -= Time.deltaTime;
 				// Example: a 2 s cooldown with 0.5 s left gives 1 - 0.5/2 = 0.75.
-				float fillAmount = 1 - coolTime/coolTimeMax;
-				filledSprite.fillAmount = fillAmount;
+				filledSprite.fillAmount = 1 - coolTime/coolTimeMax;
 			} else {
 				
 				isCooling = false;
