@@ -420,6 +420,6 @@ public class EnemyAggressiveScript: MonoBehaviour {
 	/// Result is 0..1 while alive; it can go negative after a killing blow.
 	/// </summary>
 	public float GetCurHealthPercentage () {
-		return (float)curHealth / (float)maxHealth;
+		return (float)curHealth / maxHealth;
 	}
 }

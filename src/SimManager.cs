@@ -1030,7 +1030,7 @@ public class SimManager : MonoBehaviour {
 	void UpdateExperienceDisplay() {
 	
 		// The slider shows progress within the current level, for example 150 / 1400 ≈ 0.11.
-		experienceSlider.sliderValue = ((float)curExperience / (float)experienceToNextLevel);
+		experienceSlider.sliderValue = (float)curExperience / experienceToNextLevel;
 		experienceLabel.text = GetCommaString(curExperience) + "/" + GetCommaString(experienceToNextLevel);
 		
 	}
@@ -2041,15 +2041,15 @@ public class SimManager : MonoBehaviour {
 		if (mateIsBonded) {
 			MateGainHappiness();
 			CancelInvoke("MateStopGainingHappiness");
-			Invoke("MateStopGainingHappiness", 2.0f);
+			Invoke("MateStopGainingHappiness", gainDuration);
 			if (hasPup1) {
 				Pup1GainHappiness();
 				CancelInvoke("Pup1StopGainingHappiness");
-				Invoke("Pup1StopGainingHappiness", 2.0f);
+				Invoke("Pup1StopGainingHappiness", gainDuration);
 				if (hasPup2) {
 					Pup2GainHappiness();
 					CancelInvoke("Pup2StopGainingHappiness");
-					Invoke("Pup2StopGainingHappiness", 2.0f);
+					Invoke("Pup2StopGainingHappiness", gainDuration);
 				}
 			}
 		}
