@@ -175,12 +175,12 @@ public class PlayerController : MonoBehaviour
 					{
 						// There is a 1 in 20 chance of idleClipNames[1], so the array needs at
 						// least two entries.
-						int myInt = 0;
+						int idleIndex = 0;
 						if(Random.Range(0, 20) == 0)
 						{
-							myInt = 1;
+							idleIndex = 1;
 						}
-						animationBody.CrossFade(idleClipNames[myInt], 0.5f);
+						animationBody.CrossFade(idleClipNames[idleIndex], 0.5f);
 						isWalking = false;
 					}
 				}
@@ -470,8 +470,8 @@ public class PlayerController : MonoBehaviour
 		
 		SimManager.instance.EatTreat();
 		// GetInt gives 0 for a missing key, so the first snack stores 1.
-		int myInt = PlayerPrefs.GetInt("DinosEaten");
-		PlayerPrefs.SetInt("DinosEaten", myInt + 1);
+		int oldScore = PlayerPrefs.GetInt("DinosEaten");
+		PlayerPrefs.SetInt("DinosEaten", oldScore + 1);
 	}
 
 	public void EatEgg(GameObject eatObject)
@@ -482,8 +482,8 @@ public class PlayerController : MonoBehaviour
 		AudioSource.PlayClipAtPoint(chewSoundClip, myTransform.position);
 		
 		SimManager.instance.EatTreat();
-		int myInt = PlayerPrefs.GetInt("EggsEaten");
-		PlayerPrefs.SetInt("EggsEaten", myInt + 1);
+		int oldScore = PlayerPrefs.GetInt("EggsEaten");
+		PlayerPrefs.SetInt("EggsEaten", oldScore + 1);
 	}
 
 	public void BiteEnemy(GameObject biteObject)

@@ -712,10 +712,10 @@ public class SimManager : MonoBehaviour {
 	private void ResetDinosaurs () {
 		
 		for (int i = 0; i < allEnemiesList.Count; i++) {
-			EnemyIdleBehavior eib = allEnemiesList[i].GetComponent<EnemyIdleBehavior>();
+			EnemyIdleBehavior idleScript = allEnemiesList[i].GetComponent<EnemyIdleBehavior>();
 			
 			allEnemiesList[i].GetComponent<EnemyAggressiveScript>().ReturnToIdle();
-			eib.ResetState();
+			idleScript.ResetState();
 			
 		}
 
@@ -2158,9 +2158,9 @@ public class SimManager : MonoBehaviour {
 	/// </summary>
 	public HUDText GetFreeDamageText () {
 		
-		foreach(HUDText HUDT in damageTexts) {
-			if (HUDT.GetComponent<UIFollowTarget>().target == null) {
-				return HUDT;
+		foreach(HUDText damageText in damageTexts) {
+			if (damageText.GetComponent<UIFollowTarget>().target == null) {
+				return damageText;
 			}
 		}
 		
