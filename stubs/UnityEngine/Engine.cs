@@ -188,22 +188,24 @@ namespace UnityEngine
 			return found;
 		}
 
-		// Calls a message by name; a method that wants a value the caller has not got is skipped.
-		internal static void Call(MonoBehaviour behaviour, string name, object value, bool hasValue)
+		// Calls a message by name and gives back what it returns; a method that wants a value the
+		// caller has not got is skipped.
+		internal static object Call(MonoBehaviour behaviour, string name, object value, bool hasValue)
 		{
 			MethodInfo method = Find(behaviour.GetType(), name);
 			if(method == null)
 			{
-				return;
+				return null;
 			}
 			if(method.GetParameters().Length == 0)
 			{
-				Invoke(method, behaviour, NoArguments);
+				return Invoke(method, behaviour, NoArguments);
 			}
-			else if(hasValue)
+			if(hasValue)
 			{
-				Invoke(method, behaviour, new object[] { value });
+				return Invoke(method, behaviour, new object[] { value });
 			}
+			return null;
 		}
 
 		internal static object Invoke(MethodInfo method, object target, object[] args)

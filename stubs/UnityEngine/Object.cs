@@ -261,8 +261,7 @@ namespace UnityEngine
 
 		public void StartCoroutine(string methodName, object value = null)
 		{
-			MethodInfo method = Engine.Find(GetType(), methodName);
-			Engine.StartRoutine(this, methodName, (IEnumerator)Engine.Invoke(method, this, value == null ? new object[0] : new object[] { value }));
+			Engine.StartRoutine(this, methodName, (IEnumerator)Engine.Call(this, methodName, value, value != null));
 		}
 
 		public void StartCoroutine(IEnumerator routine)
